@@ -65,8 +65,8 @@ namespace Autodesk.Map.IM.Display.LoadOnOpen
                     string displayModelPath = settings.LastUsedDisplayModel;
                     if (!string.IsNullOrEmpty(displayModelPath))
                     {
-                        IDisplayModelRepository respository = generator.DisplayModelRepository;
-                        if (respository.Exists(displayModelPath))
+                        IDisplayModelRepository repository = generator.DisplayModelRepository;
+                        if (repository.Exists(displayModelPath))
                         {
                             IDisplayModel displayModel = null;
                             Gis.Map.UI.ProgressIndicator indicator = null;
@@ -77,7 +77,7 @@ namespace Autodesk.Map.IM.Display.LoadOnOpen
                                     Properties.Resources.DisplayModelLoadProgressIndicatorTitle,
                                     Properties.Resources.DisplayModelLoadProgressIndicatorMessage,
                                     1);
-                                displayModel = respository.Load(displayModelPath);
+                                displayModel = repository.Load(displayModelPath);
                             }
                             finally
                             {
