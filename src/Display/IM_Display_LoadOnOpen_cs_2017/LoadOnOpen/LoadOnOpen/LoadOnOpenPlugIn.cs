@@ -128,11 +128,11 @@ namespace Autodesk.Map.IM.Display.LoadOnOpen
 		{
 			if (this.Application != null && this.Application.MapInterface != null) 
 			{
-				Map.MapInterface.ImplementedMask index = this.Application.MapInterface.ImplementedMembers;
-				if (index != 0)
+				Map.MapInterface.ImplementedMask implementedMembers = this.Application.MapInterface.ImplementedMembers;
+				if (implementedMembers != 0)
 				{
 					Map.MapInterface.ImplementedMask mask = Map.MapInterface.ImplementedMask.WorkspaceOpened | Map.MapInterface.ImplementedMask.WorkspaceOpenedEvent;
-					if ((index & mask) != 0)
+					if ((implementedMembers & mask) != 0)
 					{
 						return true;
 					}
